@@ -1,0 +1,167 @@
+using UnityEngine;
+
+public static class TransformExtensions
+{
+	//
+	// Stash the various position/rotation/scale fields so we don't have
+	// to remember whether it's local or 2D.  Doesn't do too many checks,
+	// so you could set local rotation of a 2D object, but still retrieve
+	// it with GetRotation2D().
+	//
+	
+	#region Position
+	
+	public static Vector3 GetPosition (this Transform tf) 
+	{
+		return tf.position;
+	}
+	
+	public static float GetPosX (this Transform tf) 
+	{
+		return tf.position.x;
+	}
+	
+	public static float GetPosY (this Transform tf) 
+	{
+		return tf.position.y;
+	}
+	
+	public static float GetLocalPosY (this Transform tf) 
+	{
+		return tf.localPosition.y;
+	}
+	
+	public static void SetPosition (this Transform tf, Vector3 pos, Space space = Space.World) 
+	{	
+		if (space == Space.World)
+			tf.position = pos;
+		else
+			tf.localPosition = pos;
+	}
+	
+	public static void SetPosition (this Transform tf, float x, float y, float z = 0) 
+	{			
+		var pos = tf.position;
+		pos.x = x;
+		pos.y = y;
+		pos.z = z;
+		tf.position = pos;
+	}
+	
+	public static void SetX (this Transform tf, float x) 
+	{
+		var pos = tf.position;
+		pos.x = x;
+		tf.position = pos;
+	}
+	
+	public static void SetY (this Transform tf, float y) 
+	{
+		var pos = tf.position;
+		pos.y = y;
+		tf.position = pos;
+	}
+	public static void SetLocalPosition (this Transform tf, Vector3 pos) 
+	{
+		tf.localPosition = pos;
+	}
+	
+	public static void SetLocalY (this Transform tf, float y) 
+	{
+		var pos = tf.localPosition;
+		pos.y = y;
+		tf.localPosition = pos;
+	}
+	
+	public static void SetLocalZ (this Transform tf, float z) 
+	{
+		var pos = tf.localPosition;
+		pos.z = z;
+		tf.localPosition = pos;
+	}
+	
+	#endregion
+	#region Scale
+	
+	public static Vector3 GetScale (this Transform tf) 
+	{
+		return tf.localScale;
+	}
+	
+	public static float GetScaleX (this Transform tf) 
+	{
+		return tf.localScale.x;
+	}
+	
+	public static float GetScaleY (this Transform tf) 
+	{
+		return tf.localScale.y;
+	}
+	
+	public static void SetScale (this Transform tf, float scale) 
+	{
+		tf.localScale = Vector3.one * scale;
+	}
+	
+	public static void SetScale (this Transform tf, Vector3 scale) 
+	{
+		tf.localScale = scale;
+	}
+	
+	public static void SetScaleX (this Transform tf, float x) 
+	{
+		var scale = tf.localScale;
+		scale.x = x;
+		tf.localScale = scale;
+	}
+	
+	public static void SetScaleY (this Transform tf, float y) 
+	{
+		var scale = tf.localScale;
+		scale.y = y;
+		tf.localScale = scale;
+	}
+	
+	public static void SetScale (this Transform tf, float x, float y) 
+	{
+		tf.localScale = new Vector3 (x, y, 1);
+	}
+	
+	#endregion
+	#region Rotation
+	
+	public static Vector3 GetRotation (this Transform tf) 
+	{
+		return tf.rotation.eulerAngles;
+	}
+	
+	public static void SetRotation (this Transform tf, Vector3 rot, Space space = Space.World) 
+	{
+		if (space == Space.World) 
+			tf.rotation = Quaternion.Euler(rot);
+		else			
+			tf.localRotation = Quaternion.Euler(rot);
+	}
+	
+	public static float GetRotation2D (this Transform tf, Space space = Space.World) 
+	{
+		float z = (space == Space.World) ? 
+			tf.rotation.eulerAngles.z : 
+				tf.localRotation.eulerAngles.z;
+		
+		if (z >= 180)
+			z -= 360;
+		
+		return z;
+	}
+	
+	public static void SetRotation2D (this Transform tf, float rot, Space space = Space.World) 
+	{
+		if (space == Space.World) 
+			tf.rotation = Quaternion.Euler(Vector3.forward * rot);
+		else			
+			tf.localRotation = Quaternion.Euler(Vector3.forward * rot);
+	}
+	
+	#endregion
+}
