@@ -37,6 +37,7 @@ public class GEnum
     public enum RoadType
     {
         BOTTOM_UP,
+        UP = BOTTOM_UP,
         UP_RIGHT,
         UP_LEFT
     }

@@ -25,11 +25,7 @@ public class PlayerData : MonoBehaviour
 		public const string MUSIC_ON = "MusicOn";  // Save Data
 		public const string ADS_ON = "ADSOn"; // Save Data
 		public const string LANGUAGE = "Language"; // Save Data
-		/// <summary>
-		/// Same key string as LANGUAGE, so song scores and the language setting share one
-		/// PlayerPrefs entry.
-		/// </summary>
-		public const string SONG_SCORE = "Language";
+		public const string SONG_SCORE = "SongScore"; // Save Data
 		public const string DATA_VERSION = "DataVersion";
 		public const string LANGUAGE_VERSION = "LanguageVersion";
 		public const string INFINITE_24H_LIVE = "Infinite24hLive"; // Save Data
@@ -492,14 +488,13 @@ public class PlayerData : MonoBehaviour
 								}
 						}
 				}
-				// Written under the LANGUAGE key, the same entry SetLanguage writes an int to.
-				PlayerPrefs.SetString (LANGUAGE, str);
+				PlayerPrefs.SetString (SONG_SCORE, str);
 		}
 
 		public List<SongScore> GetSongScore ()
 		{
 				List<SongScore> listSongScore = new List<SongScore> ();
-				string str = PlayerPrefs.GetString (LANGUAGE);
+				string str = PlayerPrefs.GetString (SONG_SCORE);
 				// An empty string means no scores, giving an empty list rather than a parse error.
 				if (str == string.Empty || str == null) {
 						return listSongScore;

@@ -125,7 +125,7 @@ public class SuperpoweredSDK : MonoBehaviour
         return length;
     }
 
-    public void SetPosition(float position, bool andStop)
+    public void SetPosition(float position, bool andStop = false)
     {
         if (!isInitDone)
             return;
@@ -198,12 +198,12 @@ public class SuperpoweredSDK : MonoBehaviour
         return result;
     }
 
-    public void SmoothPause(float sec)
+    public void SmoothPause(float sec = 0.5f)
     {
         StartCoroutine(_SmoothPause(sec));
     }
 
-    public void SmoothPlay(float sec)
+    public void SmoothPlay(float sec = 0.5f)
     {
         StartCoroutine(_SmoothPlay(sec));
     }
