@@ -12,10 +12,11 @@ using static Build;
 
 static class GameScene
 {
-    // The camera's height above the runner, and where its pool triggers sit: a line ahead of the
-    // screen's top, where a road's pool (its end) entering loads the next road and a background
-    // entering the next background, and a line below the screen's bottom, where they go back to
-    // their pools.
+    // The camera's height above the runner, and where its pool triggers sit: a line past the
+    // screen's top, where a road's pool (its end) or a background crossing in loads the next one,
+    // and a line past the screen's bottom, where roads, backgrounds, scenery, hold roads and gates
+    // crossing in go back to their pools. The add line must start below the far end of the roads
+    // preloaded before the first tap, so that their pools keep crossing it.
     const float CameraOffsetY = 5f;
     const float PoolAddY = 22f;
     const float PoolRemoveY = -22f;
@@ -174,6 +175,7 @@ static class GameScene
             return p;
         });
 
+        // Backgrounds and scenery carry a collider only for the camera's pool triggers.
         background = EngineHost.Prefab(null, () =>
             Obj("Background", null, typeof(BGObject), typeof(SpriteRenderer), typeof(BoxCollider))).GetComponent<BGObject>();
         holdRoad = EngineHost.Prefab(null, () =>
@@ -199,7 +201,8 @@ static class GameScene
         }
     }
 
-    // A line across the map, moving with the camera; kinematic, so it triggers without moving.
+    // A line across the map, moving with the camera in the roads' plane; its rigidbody is
+    // kinematic, there so that it triggers against the bodyless roads.
     static void Trigger<T>(Transform camera, float y) where T : Component
     {
         GameObject line = Obj(typeof(T).Name, camera, typeof(T), typeof(Rigidbody));
