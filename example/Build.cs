@@ -2,6 +2,7 @@
 // as code. These helpers make the objects and components the scripts look up.
 using System;
 using UnityEngine;
+using UnityEngine.U2D;
 using UnityEngine.UI;
 
 static class Build
@@ -49,5 +50,38 @@ static class Build
     {
         go.SetActive(false);
         return go;
+    }
+
+    // UISupport with its atlases and loading cover, and the popups' parent with their Background.
+    public static UISupport Support()
+    {
+        UISupport support = Obj("UISupport", null).AddComponent<UISupport>();
+        support.uiAtlas = new SpriteAtlas();
+        support.objectAtlas = new SpriteAtlas();
+        support.characterAtlas = new SpriteAtlas();
+        support.loadingCover = UI("LoadingCover", support.transform, typeof(Image));
+        Loc("Label", support.loadingCover.transform, "LOADING");
+        support.popupParent = Obj("Popups", null).transform;
+        Off(Img("Background", support.popupParent).gameObject);
+        return support;
+    }
+
+    // A PopupUI popup, named as its class: hidden until UISupport shows it. Returns its Window.
+    public static Transform Popup<T>(Transform parent, string titleKey) where T : Component
+    {
+        GameObject popup = Off(UI(typeof(T).Name, parent, typeof(T)));
+        Transform window = Img("Window", popup.transform).transform;
+        Btn("0.BtnClose", window);
+        if (titleKey != null)
+            Loc("1.Title", window, titleKey);
+        return window;
+    }
+
+    // A label LocalizedText fills with the text of key in the player's language.
+    public static Text Loc(string name, Transform parent, string key)
+    {
+        Text label = Label(name, parent);
+        label.gameObject.AddComponent<LocalizedText>().key = key;
+        return label;
     }
 }

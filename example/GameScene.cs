@@ -6,7 +6,6 @@
 using System.Collections.Generic;
 using Spine.Unity;
 using UnityEngine;
-using UnityEngine.U2D;
 using UnityEngine.UI;
 using static Build;
 
@@ -35,12 +34,7 @@ static class GameScene
 
     public static void Build()
     {
-        UISupport support = Obj("UISupport", null).AddComponent<UISupport>();
-        support.uiAtlas = new SpriteAtlas();
-        support.objectAtlas = new SpriteAtlas();
-        support.characterAtlas = new SpriteAtlas();
-        support.loadingCover = UI("LoadingCover", support.transform, typeof(Image));
-        Loc("Label", support.loadingCover.transform, "LOADING");
+        UISupport support = Support();
 
         GameController game = Obj("GameController", null).AddComponent<GameController>();
         game.playerPrefab = player;
@@ -90,9 +84,6 @@ static class GameScene
         Loc("Label", Btn("BtnPlayAgain", endGame).transform, "REPLAY");
         Loc("Label", Btn("BtnContinue", endGame).transform, "CONTINUE");
         Label("LbDieResult", UI("DieResult", endGame).transform);
-
-        support.popupParent = Obj("Popups", null).transform;
-        Off(Img("Background", support.popupParent).gameObject);
 
         Transform checkPoint = Popup<CheckPoint>(support.popupParent, "CONTINUE");
         Label("2.LbCountDown", checkPoint);
@@ -245,23 +236,5 @@ static class GameScene
         Loc("Label", Btn("0.BtnHome", buttons).transform, "HOME");
         Loc("Label", Btn(middle, buttons).transform, middleKey);
         Loc("Label", Btn("2.BtnShare", buttons).transform, "SHARE");
-    }
-
-    // A PopupUI popup, named as its class: hidden until UISupport shows it.
-    static Transform Popup<T>(Transform parent, string titleKey) where T : PopupUI
-    {
-        GameObject popup = Off(UI(typeof(T).Name, parent, typeof(T)));
-        Transform window = Img("Window", popup.transform).transform;
-        Btn("0.BtnClose", window);
-        if (titleKey != null)
-            Loc("1.Title", window, titleKey);
-        return window;
-    }
-
-    static Text Loc(string name, Transform parent, string key)
-    {
-        Text label = Label(name, parent);
-        label.gameObject.AddComponent<LocalizedText>().key = key;
-        return label;
     }
 }

@@ -2,7 +2,6 @@
 // bars and level map, and the popups beside their Background; and the prefab Prefabs/ShopItem,
 // one row of the shop and free item lists.
 using UnityEngine;
-using UnityEngine.U2D;
 using UnityEngine.UI;
 using static Build;
 
@@ -10,12 +9,7 @@ static class HomeScene
 {
     public static void Build()
     {
-        UISupport support = Obj("UISupport", null).AddComponent<UISupport>();
-        support.uiAtlas = new SpriteAtlas();
-        support.objectAtlas = new SpriteAtlas();
-        support.characterAtlas = new SpriteAtlas();
-        support.loadingCover = UI("LoadingCover", support.transform, typeof(Image));
-        Loc("Label", support.loadingCover.transform, "LOADING");
+        UISupport support = Support();
 
         HomeController home = Obj("Home", null).AddComponent<HomeController>();
         // HomeController finds the map at LevelUI/Map/LevelList under its LevelUI field.
@@ -45,9 +39,6 @@ static class HomeScene
         Loc("Label", Btn("0.Help", bottom).transform, "HELP");
         Loc("Label", Btn("1.Shop", bottom).transform, "SHOP");
         Loc("Label", Btn("2.Setting", bottom).transform, "SETTING");
-
-        support.popupParent = Obj("Popups", null).transform;
-        Off(Img("Background", support.popupParent).gameObject);
 
         Transform content = Scroll("2.ScrollObj", Window<Setting>(support.popupParent, "SETTING"));
         Row("0.Sound", content, "SOUND", true);
@@ -110,26 +101,9 @@ static class HomeScene
     // until Init.
     static Transform Window<T>(Transform parent, string titleKey) where T : SettingUI
     {
-        Transform window = NewPopup<T>(parent, titleKey);
+        Transform window = Popup<T>(parent, titleKey);
+        window.parent.gameObject.SetActive(true);
         Off(window.gameObject);
-        return window;
-    }
-
-    // A PopupUI popup, named as its class: hidden until UISupport shows it.
-    static Transform Popup<T>(Transform parent, string titleKey) where T : PopupUI
-    {
-        Transform window = NewPopup<T>(parent, titleKey);
-        Off(window.parent.gameObject);
-        return window;
-    }
-
-    static Transform NewPopup<T>(Transform parent, string titleKey) where T : Component
-    {
-        GameObject popup = UI(typeof(T).Name, parent, typeof(T));
-        Transform window = Img("Window", popup.transform).transform;
-        Btn("0.BtnClose", window);
-        if (titleKey != null)
-            Loc("1.Title", window, titleKey);
         return window;
     }
 
@@ -147,13 +121,5 @@ static class HomeScene
             Loc("1.Name", row.transform, key);
         if (description)
             Label("2.description", row.transform);
-    }
-
-    // A label LocalizedText fills with the text of key in the player's language.
-    static Text Loc(string name, Transform parent, string key)
-    {
-        Text label = Label(name, parent);
-        label.gameObject.AddComponent<LocalizedText>().key = key;
-        return label;
     }
 }
