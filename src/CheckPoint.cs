@@ -29,6 +29,8 @@ public class CheckPoint : PopupUI
 				countDown.text = countTime.ToString ();
 				btnDiamon = window.Find ("3.BtnDiamon").gameObject.GetComponent<Button> ();
 				btnAds = window.Find ("4.BtnAds").gameObject.GetComponent<Button> ();
+				btnDiamon.onClick.RemoveListener (BtnDiamon_Click);
+				btnAds.onClick.RemoveListener (BtnAds_Click);
 				btnDiamon.onClick.AddListener (BtnDiamon_Click);
 				btnAds.onClick.AddListener (BtnAds_Click);
 				btnDiamon.transform.Find ("Value").gameObject.GetComponent<Text> ().text = "-" + RemoteVariables.ContinueDiamons.ToString ();

@@ -90,6 +90,9 @@ namespace UnityEngine
         /// <summary>Forgets every object, scene, prefab and clock; PlayerPrefs are read again from the save folder.</summary>
         public static void Reset()
         {
+            // As when the player stops: every object goes, so the scripts' singletons compare == null.
+            foreach (GameObject go in roots.ToArray())
+                Guard(() => DestroyTree(go));
             roots.Clear();
             behaviours.Clear();
             coroutines.Clear();
