@@ -21,12 +21,6 @@ namespace Spine
             tracks[trackIndex] = entry;
             return entry;
         }
-
-        public TrackEntry GetCurrent(int trackIndex)
-        {
-            TrackEntry entry;
-            return tracks.TryGetValue(trackIndex, out entry) ? entry : null;
-        }
     }
 }
 

@@ -104,7 +104,6 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args) { Invoke(methodName, false, args); }
         public T Call<T>(string methodName, params object[] args) { return Result<T>(Invoke(methodName, false, args)); }
-        public void CallStatic(string methodName, params object[] args) { Invoke(methodName, true, args); }
         public T CallStatic<T>(string methodName, params object[] args) { return Result<T>(Invoke(methodName, true, args)); }
         public T GetStatic<T>(string fieldName)
         {

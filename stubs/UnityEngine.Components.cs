@@ -15,14 +15,12 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
     }
 
     public class MeshRenderer : Renderer { }
@@ -98,33 +96,20 @@ namespace UnityEngine
         internal bool colorOverLifetimeEnabled;
         internal ParticleSystemGradient colorOverLifetimeColor;
         public float duration = 5f;
-        bool playing = true;
 
         public ColorOverLifetimeModule colorOverLifetime { get { return new ColorOverLifetimeModule { system = this }; } }
-        public bool isPlaying { get { return playing && gameObject.activeInHierarchy; } }
-        public void Play() { playing = true; }
-        public void Stop() { playing = false; }
     }
 
     public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
 
     public class AudioClip : Object
     {
-        public float length;
         public AudioDataLoadState loadState = AudioDataLoadState.Loaded;
-        internal byte[] data;
     }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f;
-        public bool loop;
-        public bool mute;
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = clip != null; }
-        public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
         public void PlayOneShot(AudioClip clip) { }
     }
 
@@ -143,7 +128,6 @@ namespace UnityEngine.U2D
     public class SpriteAtlas : Object
     {
         readonly Dictionary<string, Sprite> sprites = new Dictionary<string, Sprite>();
-        public int spriteCount { get { return sprites.Count; } }
         public Sprite GetSprite(string name)
         {
             Sprite s;
@@ -168,7 +152,6 @@ namespace UnityEngine.Events
         List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) { listeners.Add(call); }
         public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke()
         {
             foreach (UnityAction a in listeners.ToArray())
@@ -216,7 +199,6 @@ namespace UnityEngine.UI
     {
         public float alpha = 1f;
         public void SetAlpha(float alpha) { this.alpha = alpha; }
-        public float GetAlpha() { return alpha; }
     }
 
     public class Graphic : UIBehaviour
@@ -226,10 +208,8 @@ namespace UnityEngine.UI
             get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); }
         }
         public Color color = Color.white;
-        public bool raycastTarget = true;
         // Nothing is drawn: the fade lands on its alpha at once.
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { canvasRenderer.SetAlpha(alpha); }
-        public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 
     public class Image : Graphic

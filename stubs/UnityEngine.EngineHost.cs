@@ -19,7 +19,6 @@ namespace UnityEngine
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         internal static readonly Dictionary<string, Object> prefabs = new Dictionary<string, Object>();
         static readonly List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
-        static readonly List<Invocation> invocations = new List<Invocation>();
         static List<Action> later = new List<Action>();
         static string pendingScene;
         static readonly Dictionary<string, MethodInfo> messageCache = new Dictionary<string, MethodInfo>();
@@ -29,13 +28,6 @@ namespace UnityEngine
         public static readonly List<string> Log = new List<string>();
         /// <summary>How many exceptions the scripts threw since the last Reset (Unity logs and goes on).</summary>
         public static int Errors;
-
-        class Invocation
-        {
-            public MonoBehaviour target;
-            public string method;
-            public float due, repeat;
-        }
 
         /// <summary>The folder that holds Assets/ and stubs/: GAME_DATA_PATH, else found upwards from here.</summary>
         public static string ProjectRoot
@@ -99,7 +91,6 @@ namespace UnityEngine
             scenes.Clear();
             prefabs.Clear();
             destroys.Clear();
-            invocations.Clear();
             later.Clear();
             Physics.Clear();
             Log.Clear();
@@ -144,7 +135,7 @@ namespace UnityEngine
                 Frame();
         }
 
-        /// <summary>One frame of 1/60 s: Start, Update, coroutines and invokes, FixedUpdate, physics, destroys, scene load.</summary>
+        /// <summary>One frame of 1/60 s: Start, Update, coroutines, FixedUpdate, physics, destroys, scene load.</summary>
         public static void Frame()
         {
             Time.frameCount++;
@@ -168,7 +159,6 @@ namespace UnityEngine
                 if (b.live && b.started)
                     Send(b, "Update");
             StepCoroutines();
-            RunInvocations();
             foreach (MonoBehaviour b in snapshot)
                 if (b.live && b.started)
                     Send(b, "FixedUpdate");
@@ -398,41 +388,6 @@ namespace UnityEngine
                     b.coroutines.RemoveAll(c => c.done);
         }
 
-        internal static void ScheduleInvoke(MonoBehaviour target, string method, float time, float repeat)
-        {
-            invocations.Add(new Invocation { target = target, method = method, due = Time.time + time, repeat = repeat });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour target, string method)
-        {
-            invocations.RemoveAll(i => i.target == (object)target && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return invocations.Exists(i => i.target == (object)target && i.method == method);
-        }
-
-        static void RunInvocations()
-        {
-            foreach (Invocation i in invocations.ToArray())
-            {
-                if (i.target.destroyed)
-                {
-                    invocations.Remove(i);
-                    continue;
-                }
-                if (Time.time < i.due - 1E-4f)
-                    continue;
-                if (i.repeat > 0f)
-                    i.due += i.repeat;
-                else
-                    invocations.Remove(i);
-                if (i.target.isActiveAndEnabled)
-                    Send(i.target, i.method);
-            }
-        }
-
         internal static void ScheduleDestroy(Object obj, float when)
         {
             destroys.Add(new KeyValuePair<Object, float>(obj, when));
@@ -508,7 +463,6 @@ namespace UnityEngine
         public static float deltaTime { get { return 1f / 60f; } }
         public static float smoothDeltaTime { get { return 1f / 60f; } }
         public static float fixedDeltaTime { get { return 1f / 60f; } }
-        public static float unscaledDeltaTime { get { return 1f / 60f; } }
         public static int frameCount { get; internal set; }
     }
 
@@ -517,8 +471,6 @@ namespace UnityEngine
     public struct Touch
     {
         public TouchPhase phase;
-        public int fingerId;
-        public Vector2 position;
     }
 
     // Touches the host types in: a typed phase shows in the next frame; a began touch stays down as

@@ -73,7 +73,6 @@ namespace UnityEngine
         internal bool isAsset;
         Transform transformValue;
         public string tag = "Untagged";
-        public int layer;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
@@ -97,7 +96,6 @@ namespace UnityEngine
         {
             name = source.name;
             tag = source.tag;
-            layer = source.layer;
             activeSelfValue = source.activeSelfValue;
             transformValue = transform;
             transform.gameObjectValue = this;
@@ -124,8 +122,6 @@ namespace UnityEngine
             activeSelfValue = value;
             EngineHost.Refresh(this);
         }
-
-        public bool CompareTag(string t) { return tag == t; }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type type)
@@ -204,9 +200,7 @@ namespace UnityEngine
             get { return gameObjectValue.tag; }
             set { gameObjectValue.tag = value; }
         }
-        public bool CompareTag(string t) { return gameObjectValue.tag == t; }
         public T GetComponent<T>() { return gameObjectValue.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObjectValue.GetComponent(type); }
         public T[] GetComponents<T>() { return gameObjectValue.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return gameObjectValue.GetComponentInChildren<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return gameObjectValue.GetComponentInChildren<T>(includeInactive); }
@@ -233,7 +227,6 @@ namespace UnityEngine
                     EngineHost.Refresh(gameObjectValue);
             }
         }
-        public bool isActiveAndEnabled { get { return enabledValue && gameObjectValue.activeInHierarchy; } }
     }
 
     public class YieldInstruction { }
@@ -242,7 +235,6 @@ namespace UnityEngine
     {
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator routine;
         internal object waitFor;
         internal int waitFrame;
         internal float waitUntil;
@@ -251,7 +243,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            this.routine = routine;
             stack.Push(routine);
         }
     }
@@ -281,40 +272,12 @@ namespace UnityEngine
             EngineHost.Step(co);
             return co;
         }
-        public Coroutine StartCoroutine(string methodName)
-        {
-            MethodInfo m = EngineHost.FindMessage(GetType(), methodName, 0);
-            return StartCoroutine((IEnumerator)m.Invoke(this, null));
-        }
-        public void StopCoroutine(Coroutine co)
-        {
-            if (co != null)
-                co.done = true;
-        }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in coroutines)
-                if (co.routine == routine)
-                    co.done = true;
-        }
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine co in coroutines)
-                if (co.routine.GetType().Name.Contains("<" + methodName + ">"))
-                    co.done = true;
-        }
         public void StopAllCoroutines()
         {
             foreach (Coroutine co in coroutines)
                 co.done = true;
             coroutines.Clear();
         }
-
-        public void Invoke(string methodName, float time) { EngineHost.ScheduleInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineHost.ScheduleInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { EngineHost.CancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { EngineHost.CancelInvoke(this, methodName); }
-        public bool IsInvoking(string methodName) { return EngineHost.IsInvoking(this, methodName); }
 
         public static void print(object message) { Debug.Log(message); }
     }
@@ -356,9 +319,6 @@ namespace UnityEngine
         {
             get { return parentValue == null ? localScaleValue : Vector3.Scale(parentValue.lossyScale, localScaleValue); }
         }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -382,13 +342,6 @@ namespace UnityEngine
             else
                 rotation = Quaternion.Euler(eulers) * rotation;
         }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-        public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position += relativeTo == Space.Self ? rotation * translation : translation;
-        }
 
         public Transform parent
         {
@@ -399,14 +352,6 @@ namespace UnityEngine
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
-        public int GetSiblingIndex() { return parentValue == null ? 0 : parentValue.children.IndexOf(this); }
-        public void SetAsLastSibling()
-        {
-            if (parentValue == null)
-                return;
-            parentValue.children.Remove(this);
-            parentValue.children.Add(this);
-        }
 
         public void SetParent(Transform newParent) { SetParent(newParent, true); }
         public void SetParent(Transform newParent, bool worldPositionStays)
@@ -459,14 +404,6 @@ namespace UnityEngine
             return current;
         }
 
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentValue)
-                if (t == p)
-                    return true;
-            return false;
-        }
-
         internal void CopyLocal(Transform source)
         {
             localPositionValue = source.localPositionValue;
@@ -479,11 +416,6 @@ namespace UnityEngine
     {
         public enum Axis { Horizontal, Vertical }
         public Vector2 sizeDelta;
-        public Vector2 anchoredPosition
-        {
-            get { return localPosition; }
-            set { localPosition = value; }
-        }
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
             if (axis == Axis.Horizontal)

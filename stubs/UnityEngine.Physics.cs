@@ -8,7 +8,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
 
         public Rigidbody attachedRigidbody
         {
@@ -35,7 +34,6 @@ namespace UnityEngine
     {
         public Vector3 velocity;
         public bool isKinematic;
-        public bool useGravity = true;
     }
 
     static class Physics

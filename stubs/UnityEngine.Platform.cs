@@ -76,8 +76,6 @@ namespace UnityEngine
                         string value = Uri.UnescapeDataString(parts[2]);
                         if (parts[0] == "i")
                             entries[key] = int.Parse(value);
-                        else if (parts[0] == "f")
-                            entries[key] = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
                         else
                             entries[key] = value;
                     }
@@ -99,15 +97,12 @@ namespace UnityEngine
             StringBuilder sb = new StringBuilder();
             foreach (KeyValuePair<string, object> e in Entries)
             {
-                string type = e.Value is int ? "i" : e.Value is float ? "f" : "s";
-                string value = e.Value is float ? ((float)e.Value).ToString("R", System.Globalization.CultureInfo.InvariantCulture) : e.Value.ToString();
-                sb.Append(type).Append('\t').Append(Uri.EscapeDataString(e.Key)).Append('\t').Append(Uri.EscapeDataString(value)).Append('\n');
+                sb.Append(e.Value is int ? "i" : "s").Append('\t').Append(Uri.EscapeDataString(e.Key)).Append('\t').Append(Uri.EscapeDataString(e.Value.ToString())).Append('\n');
             }
             File.WriteAllText(file, sb.ToString());
         }
 
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue)
@@ -115,23 +110,11 @@ namespace UnityEngine
             object v;
             return Entries.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
         }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue)
-        {
-            object v;
-            return Entries.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
-        }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue)
         {
             object v;
             return Entries.TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
-        }
-        public static bool HasKey(string key) { return Entries.ContainsKey(key); }
-        public static void DeleteKey(string key)
-        {
-            Entries.Remove(key);
-            Save();
         }
         public static void DeleteAll()
         {
@@ -158,10 +141,9 @@ namespace UnityEngine
                     return new TextAsset(File.ReadAllBytes(basePath + ext)) { name = Path.GetFileName(path) };
             foreach (string ext in audioExtensions)
                 if (File.Exists(basePath + ext))
-                    return WWW.Clip(Path.GetFileName(path), File.ReadAllBytes(basePath + ext));
+                    return new AudioClip { name = Path.GetFileName(path) };
             return null;
         }
-        public static T Load<T>(string path) where T : Object { return Load(path) as T; }
     }
 
     public static class Debug
@@ -172,7 +154,6 @@ namespace UnityEngine
             Console.WriteLine(line);
         }
         public static void Log(object message) { Write(message == null ? "Null" : message.ToString()); }
-        public static void LogWarning(object message) { Write("Warning: " + message); }
         public static void LogError(object message) { Write("Error: " + message); }
     }
 
@@ -214,25 +195,18 @@ namespace UnityEngine
         }
 
         public string error { get; private set; }
-        public bool isDone { get { return true; } }
         public float progress { get { return 1f; } }
         public byte[] bytes { get { return content; } }
         public string text { get { return Decode(content); } }
         public AudioClip GetAudioClip() { return GetAudioClip(false, false); }
-        public AudioClip GetAudioClip(bool threeD) { return GetAudioClip(threeD, false); }
         public AudioClip GetAudioClip(bool threeD, bool stream)
         {
-            AudioClip clip = Clip(Path.GetFileNameWithoutExtension(url), content);
+            AudioClip clip = new AudioClip { name = Path.GetFileNameWithoutExtension(url) };
             if (error != null || content.Length == 0)
                 clip.loadState = AudioDataLoadState.Failed;
             return clip;
         }
         public void Dispose() { }
-
-        internal static AudioClip Clip(string name, byte[] data)
-        {
-            return new AudioClip { name = name, data = data };
-        }
 
         internal static string Decode(byte[] data)
         {
