@@ -124,7 +124,7 @@ namespace UnityEngine
         public static void Pause(bool paused)
         {
             foreach (MonoBehaviour b in behaviours.ToArray())
-                if (b.live)
+                if (b.isLive)
                     Send(b, "OnApplicationPause", paused);
         }
 
@@ -149,22 +149,22 @@ namespace UnityEngine
             MonoBehaviour[] snapshot = behaviours.ToArray();
             foreach (MonoBehaviour b in snapshot)
             {
-                if (b.live && !b.started)
+                if (b.isLive && !b.startSent)
                 {
-                    b.started = true;
+                    b.startSent = true;
                     StartMessage(b, "Start");
                 }
             }
             foreach (MonoBehaviour b in snapshot)
-                if (b.live && b.started)
+                if (b.isLive && b.startSent)
                     Send(b, "Update");
             StepCoroutines();
             foreach (MonoBehaviour b in snapshot)
-                if (b.live && b.started)
+                if (b.isLive && b.startSent)
                     Send(b, "FixedUpdate");
             Physics.Step();
             foreach (MonoBehaviour b in snapshot)
-                if (b.live && b.started)
+                if (b.isLive && b.startSent)
                     Send(b, "LateUpdate");
             RunDestroys();
             LoadPendingScene();
@@ -237,22 +237,22 @@ namespace UnityEngine
                 MonoBehaviour b = c as MonoBehaviour;
                 if (b == null || b.destroyed)
                     continue;
-                if (active && !b.awoken)
+                if (active && !b.awakeSent)
                 {
-                    b.awoken = true;
+                    b.awakeSent = true;
                     StartMessage(b, "Awake");
                     if (go.destroyed || !go.activeInHierarchy)
                         return;
                 }
                 bool shouldLive = active && b.enabled && !b.destroyed;
-                if (shouldLive && !b.live)
+                if (shouldLive && !b.isLive)
                 {
-                    b.live = true;
+                    b.isLive = true;
                     Send(b, "OnEnable");
                 }
-                else if (!shouldLive && b.live)
+                else if (!shouldLive && b.isLive)
                 {
-                    b.live = false;
+                    b.isLive = false;
                     if (!active)
                         b.StopAllCoroutines();
                     Send(b, "OnDisable");
@@ -299,7 +299,7 @@ namespace UnityEngine
             foreach (Component c in go.components.ToArray())
             {
                 MonoBehaviour b = c as MonoBehaviour;
-                if (b != null && b.live)
+                if (b != null && b.isLive)
                     Send(b, message, arg);
             }
         }
@@ -442,12 +442,12 @@ namespace UnityEngine
             MonoBehaviour b = c as MonoBehaviour;
             if (b != null)
             {
-                if (b.live)
+                if (b.isLive)
                 {
-                    b.live = false;
+                    b.isLive = false;
                     Send(b, "OnDisable");
                 }
-                if (b.awoken)
+                if (b.awakeSent)
                     Send(b, "OnDestroy");
                 b.StopAllCoroutines();
                 behaviours.Remove(b);

@@ -255,12 +255,12 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        internal bool awoken, started, live;
+        internal bool awakeSent, startSent, isLive;
         internal List<Coroutine> coroutines = new List<Coroutine>();
 
         internal override void ResetEngineState()
         {
-            awoken = started = live = false;
+            awakeSent = startSent = isLive = false;
             coroutines = new List<Coroutine>();
         }
 
