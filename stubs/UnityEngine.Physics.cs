@@ -58,7 +58,8 @@ namespace UnityEngine
         internal static void Step()
         {
             List<Box> boxes = new List<Box>();
-            foreach (GameObject go in EngineHost.AllSceneObjects())
+            IEnumerable<GameObject> all = EngineHost.AllSceneObjects();
+            foreach (GameObject go in all)
             {
                 if (!go.activeInHierarchy)
                     continue;
@@ -66,7 +67,7 @@ namespace UnityEngine
                 if (rb && !rb.isKinematic && rb.velocity != Vector3.zero)
                     go.transform.position += rb.velocity * Time.fixedDeltaTime;
             }
-            foreach (GameObject go in EngineHost.AllSceneObjects())
+            foreach (GameObject go in all)
             {
                 if (!go.activeInHierarchy)
                     continue;
