@@ -24,11 +24,11 @@ public class iTween : MonoBehaviour
         iTween tween = target.GetComponent<iTween>();
         if (tween == null)
             tween = target.AddComponent<iTween>();
-        tween.targetY = args.ContainsKey("y") ? Convert.ToSingle(args["y"]) : tween.GetY(args.ContainsKey("islocal") && Convert.ToBoolean(args["islocal"]));
+        tween.isLocal = args.ContainsKey("islocal") && Convert.ToBoolean(args["islocal"]);
+        tween.targetY = args.ContainsKey("y") ? Convert.ToSingle(args["y"]) : tween.GetY(tween.isLocal);
         tween.time = args.ContainsKey("time") ? Convert.ToSingle(args["time"]) : 1f;
         tween.delay = args.ContainsKey("delay") ? Convert.ToSingle(args["delay"]) : 0f;
         tween.easeType = args.ContainsKey("easetype") ? args["easetype"].ToString() : "linear";
-        tween.isLocal = args.ContainsKey("islocal") && Convert.ToBoolean(args["islocal"]);
         tween.elapsed = 0f;
         tween.started = false;
         tween.running = true;
