@@ -39,6 +39,7 @@ public class InitController : MonoBehaviour
         {
             loadedSongData = false;
             FileDownloader.Instance.GetOnlineConfigFile();
+            RemoteFilesData.Instance.UpdateLanguage();
             Debug.Log("Start Home!");
             StartCoroutine(StartGame());
         }

@@ -196,6 +196,8 @@ public class RemoteFilesData : MonoBehaviour
 	{
 		// Create info of file to save
 		FileInfo file = new FileInfo(LocalPath(fileName, ext));
+		// On a first start the language file can arrive before Home has made the Data folder
+		file.Directory.Create();
 		StreamWriter writer;
 		if (!file.Exists) {
 			writer = file.CreateText();
