@@ -48,7 +48,7 @@ public class RemoteVariables
     /// How many levels the catalogue offers; level ids run from 0 to MaxLevel - 1.
     /// </summary>
     public static int MaxLevel = 3;
-    public static int MaxLive = 5;
+    public static int MaxLive = 25;
     public static int LiveRecoveryMinutes = 10;
 
     #endregion Game

@@ -46,8 +46,8 @@ public class ProfileAndMidiTests : GameTest
     }
 
     [Theory]
-    [InlineData(1, 3, 4)]   // a life per recovery period gone by
-    [InlineData(2, 9, 5)]   // no more than MaxLive
+    [InlineData(6, 1, 7)]   // a life per recovery period gone by, past the 5 of a first run
+    [InlineData(20, 9, 25)] // no more than MaxLive
     public void Lives_RefillWithTime_UpToMaxLive(int lives, int periods, int expected)
     {
         StartToHome();
