@@ -125,6 +125,7 @@ public class Setting : SettingUI
 
     private void BtnRateUs_Click()
     {
+        Application.OpenURL("market://details?id=" + Application.identifier);
     }
 
     private void BtnHelp_Click()

@@ -38,15 +38,10 @@ namespace UnityEngine
         public static string streamingAssetsPath { get { return "jar:file://" + dataPath + "!/assets"; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static string loadedLevelName { get; internal set; }
-        /// <summary>GAME_LANGUAGE names a SystemLanguage; English when unset.</summary>
-        public static SystemLanguage systemLanguage
-        {
-            get
-            {
-                SystemLanguage lang;
-                return Enum.TryParse(Environment.GetEnvironmentVariable("GAME_LANGUAGE"), out lang) ? lang : SystemLanguage.English;
-            }
-        }
+        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+        public static string identifier { get { return "com.company.game"; } }
+        /// <summary>Nothing opens it here: the address is printed.</summary>
+        public static void OpenURL(string url) { Debug.Log("Open URL " + url); }
         public static int targetFrameRate { get; set; }
     }
 

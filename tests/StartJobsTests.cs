@@ -138,7 +138,7 @@ public class StartJobsTests : GameTest
     }
 
     [Fact]
-    public void HelpAndCredit_OpenAndClose()
+    public void HelpAndCredit_OpenAndClose_RateUsOpensTheStorePage()
     {
         StartToHome();
         Do("click Home/HomeUI/1.BottomUI/0.Help", "wait 1");
@@ -149,6 +149,8 @@ public class StartJobsTests : GameTest
         Assert.True(Shown("Popups/Credit/Window"));
         Do("click Popups/Credit/Window/0.BtnClose", "wait 1");
         Assert.False(Shown("Popups/Credit/Window"));
+        Do("click " + Settings + "4.RateUs");
+        Assert.Equal("Open URL market://details?id=" + Application.identifier, EngineHost.Log.Last());
     }
 
     [Theory]
