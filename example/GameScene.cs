@@ -1,7 +1,7 @@
 // The Game scene: UISupport with its atlases, loading cover and popups, GameController,
 // MapController, the camera with the pool triggers, the game UI (top bar, progress bar, end-game
 // UI, pause button) and the finish marker; and the prefabs the scene loads or hands over: the road
-// piece, the runner, background, scenery, hold road, lotus, big object, wave effects, and
+// piece, the runner, its trail, background, scenery, hold road, lotus, big object, wave effects, and
 // Prefabs/Perfect and Prefabs/Support_Gate.
 using System.Collections.Generic;
 using Spine.Unity;
@@ -24,6 +24,7 @@ static class GameScene
 
     static MapObject road;
     static GameObject player;
+    static GameObject trailTale;
     static BGObject background;
     static SmallEnviItem smallEnvi;
     static BigEnviItem bigEnvi;
@@ -59,6 +60,7 @@ static class GameScene
         map.BackgroundParent = Obj("Backgrounds", null).transform;
         map.EnviParent = Obj("Envi", null).transform;
         map.FXParent = Obj("FX", null).transform;
+        map.trailTale = trailTale;
 
         GameObject camera = Obj("Main Camera", null, typeof(Camera));
         camera.transform.position = new Vector3(0f, CameraOffsetY, -10f);
@@ -91,6 +93,8 @@ static class GameScene
         Btn("4.BtnAds", checkPoint);
 
         Transform pause = Popup<PauseGame>(support.popupParent, "PAUSE");
+        // PopupUI needs the close button; the pause popup is left only through Resume or Exit.
+        Off(pause.Find("0.BtnClose").gameObject);
         Loc("Label", Btn("1.BtnResume", pause).transform, "RESUME");
         Loc("Label", Btn("2.BtnExit", pause).transform, "EXIT");
 
@@ -159,13 +163,14 @@ static class GameScene
             Obj("1.right", body, typeof(SkeletonAnimation));
             Obj("2.left", body, typeof(SkeletonAnimation));
             Off(Obj("Die", p.transform));
-            Obj("Tale", p.transform, typeof(TrailRenderer), typeof(AutoDestroyObject));
             // A strip across the map at the runner's height: lotus flowers beside the road
             // open as the runner passes them.
             Obj("Support", p.transform, typeof(PlayerSupport)).AddComponent<BoxCollider>().size = new Vector3(TriggerWidth, 1f, 1f);
             return p;
         });
 
+        // The runner's trail, which MapController gives each runner and hands to FX at a jump.
+        trailTale = EngineHost.Prefab(null, () => Obj("Tale", null, typeof(TrailRenderer), typeof(AutoDestroyObject)));
         // Backgrounds and scenery carry a collider only for the camera's pool triggers.
         background = EngineHost.Prefab(null, () =>
             Obj("Background", null, typeof(BGObject), typeof(SpriteRenderer), typeof(BoxCollider))).GetComponent<BGObject>();

@@ -2962,6 +2962,8 @@ public class MapController : MonoBehaviour
 
     public void AddTale(GameObject player)
     {
+        GameObject tale = Instantiate(trailTale, player.transform);
+        tale.name = "Tale";
     }
 
     public void RemoveTale(GameObject player)

@@ -1,5 +1,4 @@
 using System.Collections;
-using System.IO;
 using UnityEngine;
 using UnityEngine.U2D;
 using UnityEngine.SceneManagement;
@@ -30,15 +29,6 @@ public class UISupport : MonoBehaviour {
 	public static Vector3 rightPos = new Vector3 (1000f, 0f, 0f);
 
 	private const string screenShotName = "ScreenShot.png";
-
-	// A blank 1x1 white PNG: nothing is rendered here, so the capture has no pixels to read.
-	private static readonly byte[] blankPng = {
-		0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0x00, 0x00, 0x00, 0x0D, 0x49, 0x48, 0x44, 0x52,
-		0x00, 0x00, 0x00, 0x01, 0x00, 0x00, 0x00, 0x01, 0x08, 0x02, 0x00, 0x00, 0x00, 0x90, 0x77, 0x53,
-		0xDE, 0x00, 0x00, 0x00, 0x0C, 0x49, 0x44, 0x41, 0x54, 0x78, 0x9C, 0x63, 0xF8, 0xFF, 0xFF, 0x3F,
-		0x00, 0x05, 0xFE, 0x02, 0xFE, 0x0D, 0xEF, 0x46, 0xB8, 0x00, 0x00, 0x00, 0x00, 0x49, 0x45, 0x4E,
-		0x44, 0xAE, 0x42, 0x60, 0x82
-	};
 
 	private bool isPaused;
 	private float pauseTime;
@@ -182,8 +172,9 @@ public class UISupport : MonoBehaviour {
 	/// Saves a screenshot in the save folder and hands it to the phone's share sheet.
 	/// </summary>
 	public void ShareScreenShot () {
+		// On the phone a relative name lands in the save folder.
+		ScreenCapture.CaptureScreenshot (screenShotName);
 		string path = Application.persistentDataPath + "/" + screenShotName;
-		File.WriteAllBytes (path, blankPng);
 
 		AndroidJavaClass unityPlayer = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject> ("currentActivity");

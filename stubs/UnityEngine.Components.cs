@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine, UnityEngine.UI, UnityEngine.U2D, UnityEngine.Events,
-// UnityEngine.EventSystems): renderers, audio, camera, particles and UI widgets. Nothing is drawn
-// or heard; each keeps the state the scripts set and read.
+// UnityEngine.EventSystems): renderers, audio, camera, screen capture, particles and UI widgets.
+// Nothing is drawn or heard; each keeps the state the scripts set and read.
 using System;
 using System.Collections.Generic;
 
@@ -41,6 +41,24 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
+    }
+
+    // Nothing is rendered, so the screenshot is a blank 1x1 white PNG, saved where the phone saves
+    // it: a relative name lands in the save folder.
+    public static class ScreenCapture
+    {
+        static readonly byte[] blankPng = {
+            0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0x00, 0x00, 0x00, 0x0D, 0x49, 0x48, 0x44, 0x52,
+            0x00, 0x00, 0x00, 0x01, 0x00, 0x00, 0x00, 0x01, 0x08, 0x02, 0x00, 0x00, 0x00, 0x90, 0x77, 0x53,
+            0xDE, 0x00, 0x00, 0x00, 0x0C, 0x49, 0x44, 0x41, 0x54, 0x78, 0x9C, 0x63, 0xF8, 0xFF, 0xFF, 0x3F,
+            0x00, 0x05, 0xFE, 0x02, 0xFE, 0x0D, 0xEF, 0x46, 0xB8, 0x00, 0x00, 0x00, 0x00, 0x49, 0x45, 0x4E,
+            0x44, 0xAE, 0x42, 0x60, 0x82
+        };
+
+        public static void CaptureScreenshot(string filename)
+        {
+            System.IO.File.WriteAllBytes(System.IO.Path.Combine(Application.persistentDataPath, filename), blankPng);
+        }
     }
 
     public struct GradientColorKey

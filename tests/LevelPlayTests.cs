@@ -1,6 +1,8 @@
 // Issue 7: a level plays through on the engine stand-in, driven by typed commands as a player would.
 using System;
+using System.IO;
 using System.Linq;
+using JavaStandIns;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -39,8 +41,9 @@ public class LevelPlayTests : GameTest
         GameController game = StartLevel0(true);
         MapController map = MapController.Instance;
         Assert.Equal(24f, Zoom());
-        Do("tap");
-        Until(() => Shown("Popups/LevelUp/Window"), 45);
+        Do("tap", "wait 22");                                              // past the first jump
+        Assert.Single(game.MainPlayer.transform.Cast<Transform>(), t => t.name == "Tale");
+        Until(() => Shown("Popups/LevelUp/Window"), 25);
 
         Assert.Equal(map.allRoads.Count - 1, map.loadedRoadId);            // roads spawned ahead to the last
         Assert.True(map.allItems.Count < map.allRoads.Count / 2);          // and went back to their pools behind
@@ -55,6 +58,9 @@ public class LevelPlayTests : GameTest
         Assert.Equal(3, PlayerData.Instance.GetSongStar(0));
         Assert.Contains(1, PlayerData.Instance.UnlockedLevel);
         Assert.False(MusicOn());
+        Do("click Popups/LevelUp/Window/6.Button/2.BtnShare");
+        Assert.True(File.Exists(Saved("ScreenShot.png")));
+        Assert.Equal(Saved("ScreenShot.png"), UnityPlayerActivity.StartedIntents.Last().Extras["android.intent.extra.STREAM"]);
 
         Do("click Popups/LevelUp/Window/6.Button/1.BtnNext", "wait 4");
         Assert.Equal(1, GSetting.SelectedLevel);
@@ -214,6 +220,7 @@ public class LevelPlayTests : GameTest
         GameController game = StartLevel0(true);
         Do("tap", "wait 2", "click GameUI/BtnPause");
         Assert.True(Shown("Popups/PauseGame/Window"));
+        Assert.False(Shown("Popups/PauseGame/Window/0.BtnClose"));       // left only through Resume or Exit
         Assert.False(game.isPlaying);
         Assert.False(MusicOn());
         Vector3 at = game.MainPlayer.transform.position;
