@@ -62,7 +62,7 @@ public class AudioPlayer : MonoBehaviour
         androidMediaPlayer = new AndroidJavaObject("android.media.MediaPlayer");
     }
 
-    void Destroy()
+    void OnDestroy()
     {
         if (androidMediaPlayer != null)
         {
@@ -136,6 +136,7 @@ public class AudioPlayer : MonoBehaviour
 
                             int priority = 1;
                             int id = androidSoundPool.Call<int>("load", afd, priority);
+                            afd.Call("close");
 
                             // SoundPool returns 0 on failure, so failed loads are never stored and
                             // Play skips them.

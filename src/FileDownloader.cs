@@ -103,16 +103,18 @@ public class FileDownloader : MonoBehaviour
 
     /// <summary>
     /// Files are fetched one after another. An error is logged and that file is skipped without
-    /// stopping the rest.
+    /// stopping the rest; the level then stays where it is, its version not recorded.
     /// </summary>
     IEnumerator _DownloadData(int level)
     {
+        bool isDownloaded = true;
         Debug.Log(FileDownloader.RemotePath(level, FileDownloader.mp3Ext));
         www = new WWW(FileDownloader.RemotePath(level, FileDownloader.mp3Ext));
         yield return www;
         if (www.error != null)
         {
             Debug.Log(www.error);
+            isDownloaded = false;
         }
         else
         {
@@ -126,6 +128,7 @@ public class FileDownloader : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log(www.error);
+            isDownloaded = false;
         }
         else
         {
@@ -137,20 +140,25 @@ public class FileDownloader : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log(www.error);
+            isDownloaded = false;
         }
         else
         {
             File.WriteAllBytes(FileDownloader.LocalPath(level.ToString(), FileDownloader.midiExt), www.bytes);
         }
 
-        // The version is recorded after all three attempts, whether or not each one succeeded.
-        if(GSetting.ListSongOnline.Count >= level + 1)
+        // The version is recorded after all three attempts, only when each one succeeded.
+        if(isDownloaded && GSetting.ListSongOnline.Count >= level + 1)
         {
             GSetting.ListSong[level].Version = GSetting.ListSongOnline[level].Version;
             SongData.Instance.SaveData();
         }
 
-        if (Application.loadedLevelName == "Home" || Application.loadedLevelName == "Game")
+        if (!isDownloaded)
+        {
+            UISupport.Instance.LoadLevelDone();
+        }
+        else if (Application.loadedLevelName == "Home" || Application.loadedLevelName == "Game")
         {
             UISupport.Instance.LoadResourceDone();
         }

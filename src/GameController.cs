@@ -795,6 +795,7 @@ public class GameController : MonoBehaviour
         isShowEndGame = false;
         MapController.Instance.DestroyGOByTag("SupportGate");
         MapController.Instance.DestroyGOByTag("PlayerControl");
+        ListPlayer.Clear();
         MainPlayer = CreatePlayer(Vector3.zero);
         playType = GEnum.PlayType.CONTINUE;
         endGameUI.SetActive(false);

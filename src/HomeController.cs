@@ -82,6 +82,7 @@ public class HomeController : MonoBehaviour
         {
             SuperpoweredSDK.Instance.PauseMusic();
         }
+        isInitDone = true;
     }
 
     void Update()

@@ -29,6 +29,8 @@ public class LocalizedText : MonoBehaviour {
 	}
 	
 	void OnDestroy() {
-		LocalizationManager.instance.OnLanguageChange -= handler;
+		if (LocalizationManager.instance != null) {
+			LocalizationManager.instance.OnLanguageChange -= handler;
+		}
 	}
 }

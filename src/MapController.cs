@@ -206,12 +206,13 @@ public class MapController : MonoBehaviour
         //
         if (isLoadMidiDone && isLoadCSVDone)
         {
-            isLoadCSVDone = false;
+            isLoadMidiDone = false;
             isLoadCSVDone = false;
             // The chart has fewer rows than the filtered MIDI has notes, so the first StartNote
             // notes get no chart row; road index r maps to MIDI note StartNote + r and chart row
-            // r. If the chart has more rows than notes this goes negative.
-            GSetting.StartNote = midiNotes.Count - allCSVItems.Count;
+            // r. If the chart has more rows than notes it starts at 0 and the extra rows are
+            // left unused.
+            GSetting.StartNote = Mathf.Max(0, midiNotes.Count - allCSVItems.Count);
             Debug.Log("Start Note: " + GSetting.StartNote.ToString());
             //
             if (!IsTest)
@@ -1065,7 +1066,7 @@ public class MapController : MonoBehaviour
                             }
                         }
                         //Last turn
-                        lastTurnTwoLine = lastId;
+                        lastTurnTwoLine = lastId - firstId;
                         float lastTurnLength = 0f;
                         for (int k = lastId; k >= firstId; k--)
                         {
@@ -2371,6 +2372,10 @@ public class MapController : MonoBehaviour
             {
                 minX = allRoads[roadId - 1].LastRoadPos.x;
             }
+            if (allRoads[roadId - 1].LastObjectPos.x > maxX)
+            {
+                maxX = allRoads[roadId - 1].LastObjectPos.x;
+            }
             if (allRoads[roadId].LastObjectPos.x > maxX)
             {
                 maxX = allRoads[roadId].LastObjectPos.x;
@@ -2382,6 +2387,10 @@ public class MapController : MonoBehaviour
         }
         else
         {
+            if (allRoads[roadId].LastObjectPos.x < minX)
+            {
+                minX = allRoads[roadId].LastObjectPos.x;
+            }
             if (allRoads[roadId].LastObjectPos.x > maxX)
             {
                 maxX = allRoads[roadId].LastObjectPos.x;

@@ -617,7 +617,7 @@ public class MapObject : MonoBehaviour
 							longCenterScale.x = (roadInfo.RoadLength - GSetting.ShadowStartWidth) / GSetting.ShadowWidth;
 							longCenterDelta.x = -GSetting.ShadowStartWidth / 4;
 						} else {
-							longCenterScale.x = (roadInfo.RoadLength - GSetting.ShadowStartWidth) / GSetting.ShadowWidth;
+							longCenterScale.x = (roadInfo.RoadLength - GSetting.ShadowStartWidth - holeSpace) / GSetting.ShadowWidth;
 							longCenterDelta.x = -GSetting.ShadowStartWidth / 4;
 						}
 					} else if (roadInfo.LastAction == GEnum.RoadType.UP_RIGHT) {
@@ -1227,8 +1227,8 @@ public class MapObject : MonoBehaviour
 				}
 			} else {
 				// No hint is shown right after any teleport. The label is HOLD on the first hold
-				// segment and RELEASE on the first segment after a hold. Other matching traps keep
-				// whatever text the TextMesh already had.
+				// segment, RELEASE on the first segment after a hold and TAP on the other matching
+				// traps.
 				if (roadInfo.LastTrap != GEnum.TrapType.TELEPORT
 				    && roadInfo.LastTrap != GEnum.TrapType.TELEPORT_TWO_LINE_START && roadInfo.LastTrap != GEnum.TrapType.TELEPORT_TWO_LINE_END) {
 					text.SetActive (true);
@@ -1244,7 +1244,7 @@ public class MapObject : MonoBehaviour
 							textMesh.text = "HOLD";
 						} else if (roadInfo.CurrTrap != GEnum.TrapType.HOLD && roadInfo.LastTrap == GEnum.TrapType.HOLD) {
 							textMesh.text = "RELEASE";
-						} else if (roadInfo.CurrTrap != GEnum.TrapType.HOLD && roadInfo.LastTrap == GEnum.TrapType.HOLD) {
+						} else {
 							textMesh.text = "TAP";
 						}
 						textMesh.fontSize = 20;

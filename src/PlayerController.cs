@@ -1067,7 +1067,7 @@ public class PlayerController : MonoBehaviour
             while (t < 1)
             {
                 t += delta;
-                float scale = Mathf.Lerp(currScale * 1.5f, currScale, t);
+                float scale = Mathf.Lerp(currScale * 1.2f, currScale, t);
                 currAnimation.gameObject.transform.localScale = new Vector3(scale, scale, 1f);
                 yield return null;
             }

@@ -23,14 +23,15 @@ public class PopupUI : MonoBehaviour {
 	private float moveY = 820f;	// A offset value when using move animation
 
 	/// <summary>
-	/// Lookups run on every enable. AddListener runs each time too, so a popup that is disabled and
-	/// re-enabled gains an extra Close listener per enable.
+	/// Lookups run on every enable. The Close listener is removed before it is added, so a popup
+	/// that is disabled and re-enabled keeps one.
 	/// </summary>
 	void OnEnable() {
 		window = transform.Find ("Window");
 		bg = window.gameObject.GetComponent<Image> ();
 
 		btnClose = window.Find ("0.BtnClose").gameObject.GetComponent<Button> ();
+		btnClose.onClick.RemoveListener (Close);
 		btnClose.onClick.AddListener (Close);
 	}
 
@@ -74,6 +75,9 @@ public class PopupUI : MonoBehaviour {
 				iTween.MoveTo(gameObject, iTween.Hash("y", 0, "time", 0.3f, "delay", 0f, "easetype", "easeOutExpo", "islocal", true));
 			}
 		} else{
+			if (window != null) {
+				window.gameObject.SetActive (true);
+			}
 			bg.CrossFadeAlpha (1, 0.3f, false);
 
 			yield return new WaitForSeconds (0.3f);
@@ -117,7 +121,7 @@ public class PopupUI : MonoBehaviour {
 		} else {
 			if (window != null) {
 				// In the non-move mode the window vanishes instantly, and only the background
-				// image fades.
+				// image fades. Showing the popup again activates the window.
 				window.gameObject.SetActive (false);
 			}
 			bg.CrossFadeAlpha (0, 0.3f, false);

@@ -91,6 +91,7 @@ public class RemoteFilesData : MonoBehaviour
 	private IEnumerator DownloadData(int level)
 	{
 		WWW downloader = null;
+		bool isDownloaded = true;
 
 		if (newMp3Date != null)
 		{
@@ -100,7 +101,8 @@ public class RemoteFilesData : MonoBehaviour
 			{
 				SaveFileBinary(downloader.bytes, GetFileName(level), mp3Ext);
 				PlayerPrefs.SetString("Last-Modified" + GetFileName(level) + mp3Ext, newMp3Date);
-			}
+			} else
+				isDownloaded = false;
 		} else
 			StartCoroutine(LoadMp3Data(level));
 		
@@ -112,7 +114,8 @@ public class RemoteFilesData : MonoBehaviour
 			{
 				SaveFile(downloader.text, GetFileName(level), csvExt);
 				PlayerPrefs.SetString("Last-Modified" + GetFileName(level) + csvExt, newCsvDate);
-			}
+			} else
+				isDownloaded = false;
 		} else
 			LoadCSVData(level);
 		
@@ -124,11 +127,13 @@ public class RemoteFilesData : MonoBehaviour
 			{
 				SaveFileBinary(downloader.bytes, GetFileName(level), midiExt);
 				PlayerPrefs.SetString("Last-Modified" + GetFileName(level) + midiExt, newMidiDate);
-			}
+			} else
+				isDownloaded = false;
 		} else
 			LoadMidiData(level);
 
-		PlayerData.SetLevelDataVersion (level.ToString(), RemoteVariables.DataVersion);
+		if (isDownloaded)
+			PlayerData.SetLevelDataVersion (level.ToString(), RemoteVariables.DataVersion);
 		if (Application.loadedLevelName == "Home") {
 			UISupport.Instance.LoadResourceDone();
 		}
@@ -165,7 +170,7 @@ public class RemoteFilesData : MonoBehaviour
 		{
 			print (e);
 		}
-		return string.Empty;
+		return null;
 	}
 	
 	public static string GetFileName(int level)

@@ -103,6 +103,7 @@ public class SettingUI : MonoBehaviour
     {
         Vector3 currPos = window.transform.localPosition;
         float currX = window.transform.localPosition.x;
+        float currY = window.transform.localPosition.y;
 
         if (timer > 0.0f)
         {
@@ -114,11 +115,11 @@ public class SettingUI : MonoBehaviour
             while (t < 1.0f)
             {
                 t += delta;
-                // Only x animates; the y position set in SettingWindow stays, so TOP and BOTTOM
-                // starts slide horizontally.
+                // Both x and y slide to 0, so every start side reaches the centre.
                 float xValue = Mathf.Lerp(currX, 0, t);
 
                 currPos.x = xValue;
+                currPos.y = Mathf.Lerp(currY, 0, t);
 
                 window.transform.localPosition = currPos;
                 yield return null;
@@ -127,6 +128,7 @@ public class SettingUI : MonoBehaviour
 
         // Snaps to exactly 0 because t can overshoot 1 and stop short of or past the target.
         currPos.x = 0;
+        currPos.y = 0;
         window.transform.localPosition = currPos;
     }
 
@@ -134,6 +136,7 @@ public class SettingUI : MonoBehaviour
     {
         Vector3 currPos = window.transform.localPosition;
         float currX = window.transform.localPosition.x;
+        float currY = window.transform.localPosition.y;
 
         if (timer > 0.0f)
         {
@@ -146,6 +149,7 @@ public class SettingUI : MonoBehaviour
                 float xValue = Mathf.Lerp(currX, startPos.x, t);
 
                 currPos.x = xValue;
+                currPos.y = Mathf.Lerp(currY, startPos.y, t);
 
                 window.transform.localPosition = currPos;
                 yield return null;

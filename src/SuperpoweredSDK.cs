@@ -23,10 +23,15 @@ public class SuperpoweredSDK : MonoBehaviour
     private void Awake()
     {
         DontDestroyOnLoad(gameObject);
-        // Only the first instance becomes Instance, but every instance survives scene loads.
+        // Only the first instance becomes Instance and survives scene loads; a later one is
+        // destroyed.
         if (Instance == null)
         {
             Instance = this;
+        }
+        else if (Instance != this)
+        {
+            Destroy(gameObject);
         }
     }
     private void Start()

@@ -39,6 +39,7 @@ namespace JavaStandIns
         public long getStartOffset() { return startOffset; }
         public long getLength() { return length; }
         public FileDescriptor getFileDescriptor() { return fd; }
+        public void close() { }
     }
 
     /// <summary>An open file, known here by its path.</summary>

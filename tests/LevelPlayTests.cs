@@ -41,6 +41,8 @@ public class LevelPlayTests : GameTest
         GameController game = StartLevel0(true);
         MapController map = MapController.Instance;
         Assert.Equal(24f, Zoom());
+        Assert.All(map.allItems.Select(item => item.transform.Find("17.text")).Where(hint => hint.gameObject.activeSelf),
+                   hint => Assert.Equal("TAP", hint.GetComponent<TextMesh>().text));   // the first roads' hints
         Do("tap", "wait 22");                                              // past the first jump
         Assert.Single(game.MainPlayer.transform.Cast<Transform>(), t => t.name == "Tale");
         Until(() => Shown("Popups/LevelUp/Window"), 25);

@@ -119,6 +119,7 @@ public class StartJobsTests : GameTest
         string[] rows = { Settings + "0.Sound", Settings + "1.Music", Settings + "7.AutoPlay" };
         StartToHome();
         Do("click Home/HomeUI/1.BottomUI/2.Setting", "wait 1");
+        Assert.Equal(Vector3.zero, Host.Find("Popups/Setting/Window").transform.localPosition);    // slid in from the top
         Do(rows.Select(r => "click " + r).ToArray());
         StartToHome();
         Do("click Home/HomeUI/1.BottomUI/2.Setting", "wait 1");
@@ -162,12 +163,25 @@ public class StartJobsTests : GameTest
         Do("click " + Levels + level, "wait 1");
         Assert.Equal(notice, TextOf("Popups/NoticeMessage/Window/2.Message"));
         Assert.Equal("Home", Application.loadedLevelName);
+
+        Do("click Popups/NoticeMessage/Window/0.BtnClose", "wait 1", "click " + Levels + level, "wait 1");
+        int channel = SoundManager.instance.channel;
+        Do("click Popups/NoticeMessage/Window/0.BtnClose", "wait 1");                // shown again, closed once
+        Assert.Equal((channel + 1) % 4, SoundManager.instance.channel);
+        Assert.False(Shown("Popups/NoticeMessage"));
     }
 
     [Fact]
     public void Level0_DownloadsItsFiles_ThenTheGameLoads()
     {
         StartToHome();
+        GameServer.Stop();                                                // the network is down
+        Do("click " + Levels + "0", "wait 2");
+        Assert.Equal("Home", Application.loadedLevelName);
+        Assert.False(Shown("UISupport/LoadingCover"));
+        Assert.Equal(1, GSetting.ListSong[0].Version);
+
+        GameServer.Start();
         Do("click " + Levels + "0", "wait 2");
         foreach (string ext in new[] { ".mp3", ".csv", ".mid" })
             Assert.Equal(File.ReadAllBytes(Served("Songs/0" + ext)), File.ReadAllBytes(Saved("Data/0" + ext)));
@@ -187,9 +201,14 @@ public class StartJobsTests : GameTest
         StartToHome();
         DateTime old = new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         File.SetLastWriteTimeUtc(Saved("Data/0.csv"), old);
+        File.AppendAllText(Saved("Data/0.csv"), string.Concat(Enumerable.Range(100, 80).Select(i => i + ",1,0\n")));
+        File.SetLastWriteTimeUtc(Saved("Data/0.csv"), old);              // a chart longer than the song's notes
         Do("click " + Levels + "0", "wait 2");                           // both at version 2
         Assert.Equal(old, File.GetLastWriteTimeUtc(Saved("Data/0.csv")));
         Assert.Equal("Game", Application.loadedLevelName);
+        Do("wait 1");
+        Assert.True(GameController.Instance.InitDone);
+        Assert.Equal(0, EngineHost.Errors);
     }
 
     [Fact]
