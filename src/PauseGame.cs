@@ -22,6 +22,8 @@ public class PauseGame : PopupUI {
 		btnExit = window.Find ("2.BtnExit").gameObject.GetComponent<Button> ();
 
 		//--Add Listener
+		btnResume.onClick.RemoveListener (BtnResume_Click);
+		btnExit.onClick.RemoveListener (BtnExit_Click);
 		btnResume.onClick.AddListener (BtnResume_Click);
 		btnExit.onClick.AddListener (BtnExit_Click);
 

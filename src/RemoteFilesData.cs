@@ -134,7 +134,9 @@ public class RemoteFilesData : MonoBehaviour
 
 		if (isDownloaded)
 			PlayerData.SetLevelDataVersion (level.ToString(), RemoteVariables.DataVersion);
-		if (Application.loadedLevelName == "Home") {
+		if (!isDownloaded) {
+			UISupport.Instance.LoadLevelDone();
+		} else if (Application.loadedLevelName == "Home") {
 			UISupport.Instance.LoadResourceDone();
 		}
 	}

@@ -236,6 +236,11 @@ public class LevelPlayTests : GameTest
         Assert.True(MusicOn());
         Assert.NotEqual(at, game.MainPlayer.transform.position);
         Assert.False(Shown("Popups/PauseGame/Window"));
+        Do("click GameUI/BtnPause");
+        int channel = SoundManager.instance.channel;
+        Do("click Popups/PauseGame/Window/1.BtnResume", "wait 0.1");       // the second pause closes once too
+        Assert.Equal((channel + 1) % 4, SoundManager.instance.channel);
+        Assert.True(game.isPlaying);
 
         Do("click GameUI/BtnPause", "click Popups/PauseGame/Window/2.BtnExit", "wait 1");
         Assert.Equal("Home", Application.loadedLevelName);
