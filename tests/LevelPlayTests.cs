@@ -215,6 +215,35 @@ public class LevelPlayTests : GameTest
         Assert.True(game.isPlaying);
     }
 
+    // Job 3 beside a second runner: a chart with a hold in level 1's teleport two-line section; a wrong hold there
+    // leaves the other runner, the continue keeps only the new one, and its death opens the checkpoint again.
+    [Fact]
+    public void WrongHoldBesideASecondRunner_ContinueKeepsOneRunner_NextDeathEndsTheRunAgain()
+    {
+        StartToHome();
+        PlayerData.Instance.UnlockLevel(1);
+        PlayerData.Instance.SetAutoPlayOn(true);
+        Do("click " + Levels + "1", "wait 3", "click GameUI/BtnPause", "click Popups/PauseGame/Window/2.BtnExit", "wait 1");
+        string[] chart = File.ReadAllLines(Saved("Data/1.csv"));
+        chart[32] = "32,2,0";
+        chart[33] = "33,2,0";
+        File.WriteAllLines(Saved("Data/1.csv"), chart);
+        Do("click " + Levels + "1", "wait 3", "tap");
+        GameController game = GameController.Instance;
+        Until(() => game.isHolding && game.ListPlayer.Count == 2, 25);
+        PlayerData.Instance.SetAutoPlayOn(false);
+        Do("release", "wait 2.1");
+        Assert.True(Shown("Popups/CheckPoint"));
+
+        PlayerData.Instance.SetIntValue(PlayerData.DIAMON_KEY, RemoteVariables.ContinueDiamons);
+        Do("click Popups/CheckPoint/Window/3.BtnDiamon", "wait 0.5");
+        Assert.Single(game.ListPlayer);
+        Do("tap");
+        Until(() => !game.isPlaying, 5);
+        Do("wait 2.1");
+        Assert.True(Shown("Popups/CheckPoint"));
+    }
+
     // Job 6: pause stops the runner and the song, Resume carries on, Exit goes Home.
     [Fact]
     public void Pause_StopsTheRun_ResumeContinues_ExitGoesHome()
