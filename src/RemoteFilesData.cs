@@ -132,12 +132,13 @@ public class RemoteFilesData : MonoBehaviour
 		} else
 			LoadMidiData(level);
 
-		if (isDownloaded)
-			PlayerData.SetLevelDataVersion (level.ToString(), RemoteVariables.DataVersion);
 		if (!isDownloaded) {
 			UISupport.Instance.LoadLevelDone();
-		} else if (Application.loadedLevelName == "Home") {
-			UISupport.Instance.LoadResourceDone();
+		} else {
+			PlayerData.SetLevelDataVersion (level.ToString(), RemoteVariables.DataVersion);
+			if (Application.loadedLevelName == "Home") {
+				UISupport.Instance.LoadResourceDone();
+			}
 		}
 	}
 	
