@@ -200,7 +200,6 @@ public class StartJobsTests : GameTest
 
         StartToHome();
         DateTime old = new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-        File.SetLastWriteTimeUtc(Saved("Data/0.csv"), old);
         File.AppendAllText(Saved("Data/0.csv"), string.Concat(Enumerable.Range(100, 80).Select(i => i + ",1,0\n")));
         File.SetLastWriteTimeUtc(Saved("Data/0.csv"), old);              // a chart longer than the song's notes
         Do("click " + Levels + "0", "wait 2");                           // both at version 2
